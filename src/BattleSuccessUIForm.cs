@@ -7,6 +7,7 @@ using GameSlash.Logic;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
@@ -156,27 +157,16 @@ public class BattleSuccessUIForm : UGuiFormLogic
                 currentScore = level.maxScore;
             }
 
-            scoreStr = currentScore.ToString();
-            if (scoreStr.Length > 3)
-            {
-                // Only one comma is inserted, so 1234567 shows as 1234,567.
-                scoreStr = scoreStr.Insert(scoreStr.Length - 3, ",");
-            }
+            // Every group of thousands is separated, so 1234567 shows as 1,234,567.
+            scoreStr = currentScore.ToString("#,0", CultureInfo.InvariantCulture);
 
             scoreText.text = scoreStr;
 
             yield return new WaitForEndOfFrame();
         }
 
-        scoreStr = level.maxScore.ToString();
-        if (scoreStr.Length > 3)
-        {
-            scoreText.text = scoreStr.Insert(scoreStr.Length - 3, ",");
-        }
-        else
-        {
-            scoreText.text = scoreStr;
-        }
+        scoreStr = level.maxScore.ToString("#,0", CultureInfo.InvariantCulture);
+        scoreText.text = scoreStr;
 
         // The sound id is not reset here; OnClose stops it again and resets it.
         GameSlash.GameSoundManager.Instance.CloseSound(currScoreSoundID);
