@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using TMPro;
 using UnityGameFramework.Runtime;
 
@@ -38,17 +38,12 @@ namespace GameSlash
     public class LocalizeComponent
     {
         /// <summary>The text each label had from its prefab, before any parameter was put in.</summary>
-        private readonly Dictionary<TextMeshProUGUI, string> templates = new Dictionary<TextMeshProUGUI, string>();
+        private readonly ConditionalWeakTable<TextMeshProUGUI, string> templates = new ConditionalWeakTable<TextMeshProUGUI, string>();
 
         /// <summary>Shows the label's template with {name} replaced by value.</summary>
         public void SetParam(TextMeshProUGUI label, string name, string value)
         {
-            if (!templates.TryGetValue(label, out string template))
-            {
-                templates[label] = template = label.text;
-            }
-
-            label.text = template.Replace("{" + name + "}", value);
+            label.text = templates.GetValue(label, first => first.text).Replace("{" + name + "}", value);
         }
     }
 }
