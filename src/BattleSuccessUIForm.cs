@@ -237,7 +237,7 @@ public class BattleSuccessUIForm : UGuiFormLogic
         if (Statistics.instance.NewLevelData.maxStars > starIndex)
         {
             GameSlash.GameEntry.Resource.LoadAsset(GameSlash.Utility.Asset.GetUIItemsAsset("StarsParticle"),
-                new LoadAssetCallbacks(LoadAssetSuccess));
+                new LoadAssetCallbacks(LoadAssetSuccess), starIndex);
 
             GameSlash.GameSoundManager.Instance.PlayUISound("Effect_UI_Star", false);
         }
@@ -245,9 +245,8 @@ public class BattleSuccessUIForm : UGuiFormLogic
 
     private void LoadAssetSuccess(string assetName, object asset, float duration, object userData)
     {
-        // Uses starIndex when the load finishes, so a later call that has already moved the index
-        // would place the particle on another star.
-        GameObject goTemp = (GameObject)Instantiate((Object)asset, starsObjects[starIndex].transform);
+        // userData is the star's index when its load began.
+        GameObject goTemp = (GameObject)Instantiate((Object)asset, starsObjects[(int)userData].transform);
         goTemp.transform.localPosition = new Vector3(0, -71, 0);
         goTemp.GetComponentInChildren<ParticleSystem>().Play();
         particleObjects.Add(goTemp);

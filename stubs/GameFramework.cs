@@ -78,11 +78,11 @@ namespace UnityGameFramework.Runtime
     public class ResourceComponent
     {
         /// <summary>Loads a placeholder prefab, the asset name being its path under the program.</summary>
-        public void LoadAsset(string assetName, LoadAssetCallbacks callbacks)
+        public void LoadAsset(string assetName, LoadAssetCallbacks callbacks, object userData = null)
         {
             string path = Path.Combine(AppContext.BaseDirectory, assetName);
-            if (File.Exists(path)) callbacks.Success(assetName, new UnityEngine.Prefab(path), 0, null);
-            else callbacks.Failure?.Invoke(assetName, "no such asset", null);
+            if (File.Exists(path)) callbacks.Success(assetName, new UnityEngine.Prefab(path), 0, userData);
+            else callbacks.Failure?.Invoke(assetName, "no such asset", userData);
         }
     }
 
