@@ -140,7 +140,6 @@ public class BattleSuccessUIForm : UGuiFormLogic
 
         float sp = 0.02f;
 
-        string scoreStr = string.Empty;
         // The loop stops within 5 of the target, and the exact value is written after it.
         while (level.maxScore - currentScore > 5)
         {
@@ -158,15 +157,12 @@ public class BattleSuccessUIForm : UGuiFormLogic
             }
 
             // Every group of thousands is separated, so 1234567 shows as 1,234,567.
-            scoreStr = currentScore.ToString("#,0", CultureInfo.InvariantCulture);
-
-            scoreText.text = scoreStr;
+            scoreText.text = currentScore.ToString("#,0", CultureInfo.InvariantCulture);
 
             yield return new WaitForEndOfFrame();
         }
 
-        scoreStr = level.maxScore.ToString("#,0", CultureInfo.InvariantCulture);
-        scoreText.text = scoreStr;
+        scoreText.text = level.maxScore.ToString("#,0", CultureInfo.InvariantCulture);
 
         // The sound id is not reset here; OnClose stops it again and resets it.
         GameSlash.GameSoundManager.Instance.CloseSound(currScoreSoundID);
@@ -197,8 +193,7 @@ public class BattleSuccessUIForm : UGuiFormLogic
             DRLevels levelData = GameEntry.DataTable.GetDataTable<DRLevels>().GetDataRow(level.id);
             for (var i = oldLevelMaxStars; i < newLevelMaxStars; i++)
             {
-                int count = levelData.Reward[i];
-                totalGold += count;
+                totalGold += levelData.Reward[i];
             }
 
             if (totalGold > 0)
