@@ -15,10 +15,6 @@ namespace Game.GameFramework.Extensions.UI
     {
         protected internal virtual void OnInit(object userData)
         {
-            if (GetComponent<Canvas>() == null)
-            {
-                gameObject.AddComponent<Canvas>();
-            }
         }
 
         protected internal virtual void OnOpen(object userData)
